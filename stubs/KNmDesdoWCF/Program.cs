@@ -23,15 +23,6 @@ namespace KNmDesdoWCF
             }
         }
 
-        private object Paquete(string pStProveedor)
-        {
-            if (!g_paquetes.ContainsKey(pStProveedor))
-            {
-                throw new FaultException("Proveedor sin datos: " + pStProveedor);
-            }
-            return g_paquetes[pStProveedor];
-        }
-
         private static string Comando(string pStTexto, object[] pParams)
         {
             return pStTexto.Trim() + "(" + string.Join(",", pParams) + ")";
@@ -50,7 +41,7 @@ namespace KNmDesdoWCF
             Registrar("AS_GetRecords " + ProviderName);
             OwnerData = Comando(CommandText, Params);
             RecsOut = Count;
-            return Paquete(ProviderName);
+            return g_paquetes[ProviderName];
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
@@ -74,7 +65,7 @@ namespace KNmDesdoWCF
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
             Registrar("AS_RowRequest " + ProviderName);
-            return Paquete(ProviderName);
+            return g_paquetes[ProviderName];
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)

@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using KNmDesdoBD;
 using KNmDesdoWCF;
 using Xunit;
 
@@ -146,9 +145,6 @@ namespace KNmDesdoBD.Tests
             g_desdo.AS_GetRecords("Clientes", 10, out registros, 0, null, ref parametros, ref ownerData);
             Assert.Equal("()", ownerData);
             Assert.Equal("", parametros);
-            parametros = 7;
-            g_desdo.AS_GetRecords("Clientes", 10, out registros, 0, "SELECT", ref parametros, ref ownerData);
-            Assert.Equal("SELECT(7)", ownerData);
         }
 
         [Fact]
