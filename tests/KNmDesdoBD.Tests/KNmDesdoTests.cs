@@ -55,6 +55,9 @@ namespace KNmDesdoBD.Tests
             Assert.Equal(1, g_desdo.ProgramLogin(new object[] { " ", "clave" }, out dataOUT, out error));
             Assert.Equal("Usuario en blanco: ingrese el usuario", error);
             Assert.Equal(new object[] { "ana" }, Ingresar("ana"));
+            g_host.Abort();
+            Assert.Equal(1, g_desdo.ProgramLogin(new object[] { "ana", "clave" }, out dataOUT, out error));
+            Assert.NotEmpty(error);
         }
 
         [Fact]

@@ -306,14 +306,14 @@ namespace KNmDesdoBD
                 
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
 
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception ex)
             {
