@@ -11,7 +11,7 @@ namespace KNmDesdoBD
     [ComVisible(true)]
     public interface IKNmDesdo
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -34,12 +34,12 @@ namespace KNmDesdoBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -274,11 +274,11 @@ namespace KNmDesdoBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<IKNmDesdoWCF> wrapper = new ServiceWrapper<IKNmDesdoWCF>(valueA,valueB);
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            ServiceWrapper<IKNmDesdoWCF> wrapper = new ServiceWrapper<IKNmDesdoWCF>(pStServidor,pStPuerto);
             com = wrapper.Channel;
          }
         
