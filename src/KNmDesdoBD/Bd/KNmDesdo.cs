@@ -93,7 +93,7 @@ namespace KNmDesdoBD
             {Params = "";}
             object[] pDataIN;
         
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 pDataIN = (object[])Params;
             }
@@ -438,8 +438,7 @@ namespace KNmDesdoBD
             try
             {
                 object[] data = (object[])pDataIN;
-                var result = com.GenerarRMT(data);
-                return result;
+                return com.GenerarRMT(data);
             }
             catch (FaultException ex)
             {
