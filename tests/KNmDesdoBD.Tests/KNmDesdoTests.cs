@@ -151,7 +151,7 @@ namespace KNmDesdoBD.Tests
         }
 
         [Fact]
-        public void UnFallaDelServidorLlegaComoCOMException()
+        public void UnaFallaDelServidorLlegaComoCOMException()
         {
             COMException ex = Assert.Throws<COMException>(() => g_desdo.BuscarFechaServidor());
             Assert.Contains("Sin sesion iniciada: BuscarFechaServidor rechazado", ex.Message);
